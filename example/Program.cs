@@ -221,7 +221,7 @@ public static class Program
         CSlotMachine _Slot = BuildSlotMachine(true);
         CBonusGame _Bonus = _Slot.BonusGame;
         Func<string> _BonusState = () => $"panel y {_Bonus.Panel.transform.position.y:F2} {_Bonus.Panel.GetComponent<SpriteRenderer>().sprite?.name}"
-            + $" [{string.Join(" ", new[] { _Bonus.FreeGamesText, _Bonus.MoreFreeGamesText, _Bonus.FeatureWinText, _Bonus.FeatureWinValueText.gameObject }.Where(_Text => _Text.activeSelf).Select(_Text => _Text.name))}]"
+            + $" [{string.Join(" ", new[] { _Bonus.FreeGamesText, _Bonus.MoreFreeGamesText, _Bonus.FeatureWinText, _Bonus.FeatureWinValueText.gameObject }.Where(_Text => _Bonus.Panel.activeSelf && _Text.activeSelf).Select(_Text => _Text.name))}]"
             + $" feature win {_Bonus.FeatureWinValueText.text}, spins {_Bonus.SpinCountText.text}, win {_Bonus.WinText.text},"
             + $" animators {string.Join(" ", new[] { _Bonus.BaseUIGroup, _Bonus.BonusBackgroundGroup, _Bonus.BonusUIGroup, _Bonus.AnimObjectBonus, _Slot.m_TournamentGame.TournamentUIGroup }.Select(_Group => _Group.GetComponent<Animator>().State))},"
             + $" bonus UI {_Bonus.BonusUIGroup.activeSelf}, music {_Bonus.BonusBackgroundGroup.GetComponent<AudioSource>().isPlaying}, sounds [{Sounds(_Bonus)}], credits {ObscuredPrefs.GetInt("Credits")}";
