@@ -24,7 +24,7 @@ public class CCard : MonoBehaviour
 
     private float m_OpeningTimeout;
     private float m_OpeningTime;
-    private bool m_NeedChangeSpite;
+    private bool m_NeedChangeSprite;
 
     private bool m_IsSelected;
 
@@ -52,7 +52,7 @@ public class CCard : MonoBehaviour
 
     public void SetStartState()
     {
-        m_NeedChangeSpite = true;
+        m_NeedChangeSprite = true;
         transform.localScale = new Vector3(0, m_BaseScale.y, 1);
         m_OpeningTime = m_OpeningTimeout / 2;
     }
@@ -104,10 +104,10 @@ public class CCard : MonoBehaviour
 
         m_OpeningTime += Time.deltaTime;
 
-        if ((m_OpeningTime >= m_OpeningTimeout / 2) && (m_NeedChangeSpite))
+        if ((m_OpeningTime >= m_OpeningTimeout / 2) && (m_NeedChangeSprite))
         {
             m_Renderer.sprite = m_State == ECardState.CS_OPENING ? m_CardSprite : m_BackSprite;
-            m_NeedChangeSpite = false;
+            m_NeedChangeSprite = false;
         }
 
         if(m_OpeningTime < m_OpeningTimeout)
@@ -119,7 +119,7 @@ public class CCard : MonoBehaviour
 
         transform.localScale = m_BaseScale;
         m_OpeningTime = 0.0f;
-        m_NeedChangeSpite = true;
+        m_NeedChangeSprite = true;
 
         if (m_State == ECardState.CS_OPENING)
         {
