@@ -385,7 +385,7 @@ public class CFortuneWheel : MonoBehaviour
         _Day = Mathf.Min(_Day, RewardDays.Count);
         for (int _i = 0; _i < RewardDays.Count; ++_i)
         {
-            RewardDays[_i].SetActive(((_i + 1) == _Day) ? true : false);
+            RewardDays[_i].SetActive((_i + 1) == _Day);
         }
     }
 }
