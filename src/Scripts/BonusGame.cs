@@ -239,8 +239,7 @@ public class CBonusGame : MonoBehaviour
             return;
         }
 
-        var _Text = ((int)_WinSum).ToString();
-        FeatureWinValueText.text = _Text;
+        FeatureWinValueText.text = ((int)_WinSum).ToString();
 
         float _FeatureWinTextTimeout = ShowWinTextTimeout / 200;
         StartCoroutine(DelayAction(_FeatureWinTextTimeout, () =>
